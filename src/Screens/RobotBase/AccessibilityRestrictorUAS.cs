@@ -2,6 +2,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
 {
     using DRAVEVIO.Robotics.Paint.Controller.IRC5;
     using DRAVEVIO.Robotics.Paint.Resources;
+    using UAS = DRAVEVIO.Robotics.Paint.Controller.IRC5.UAS;
 
     /// <summary>
     /// Hides the screen unless the logged-in user holds the named application grant.
