@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using DRAVEVIO.Robotics.Paint.Logging;
 
 namespace DRAVEVIO.Robotics.Paint.Controller.IRC5.Rapid
 {
@@ -84,6 +85,7 @@ namespace DRAVEVIO.Robotics.Paint.Controller.IRC5.Rapid
     internal const uint NoProgramPointer = 0xc0049001;
     internal const uint NoMainModule = 0xc0049002;
     private readonly List<Task> m_Tasks = new List<Task>();
+    private HoldToRunCommand m_HoldToRun;
 
     internal Rapid(XmlElement root)
     {
@@ -104,7 +106,15 @@ namespace DRAVEVIO.Robotics.Paint.Controller.IRC5.Rapid
     }
 
     /// <summary>The last hold-to-run command.</summary>
-    public HoldToRunCommand HoldToRun { get; set; }
+    public HoldToRunCommand HoldToRun
+    {
+      get { return m_HoldToRun; }
+      set
+      {
+        m_HoldToRun = value;
+        Log.Msg(Log.Severity.Informational, "RAPID hold-to-run " + value);
+      }
+    }
 
     /// <summary>The last execution command that the controller carried out.</summary>
     public string LastCommand { get; private set; }
@@ -121,8 +131,7 @@ namespace DRAVEVIO.Robotics.Paint.Controller.IRC5.Rapid
 
     public uint Stop()
     {
-      LastCommand = "Stop";
-      return Controller.Ok;
+      return Execute("Stop");
     }
 
     public uint StepForward()
@@ -135,13 +144,15 @@ namespace DRAVEVIO.Robotics.Paint.Controller.IRC5.Rapid
       return Execute("StepBackward");
     }
 
+    /// <summary>Carries a command out; all but Stop need a program pointer in the default task.</summary>
     private uint Execute(string command)
     {
-      if (DefaultTask == null || string.IsNullOrEmpty(DefaultTask.ProgramPointer.Module))
+      if (command != "Stop" && (DefaultTask == null || string.IsNullOrEmpty(DefaultTask.ProgramPointer.Module)))
       {
         return NoProgramPointer;
       }
       LastCommand = command;
+      Log.Msg(Log.Severity.Informational, "RAPID " + command);
       return Controller.Ok;
     }
   }

@@ -42,6 +42,7 @@ namespace Tests
       DRAVEVIO.Robotics.Paint.TPU.Controller.SetController(null);
       Screen.Initialize(Application, null);
       Application.ActiveScreen = Screen;
+      Application.Show();
     }
 
     internal DRAVEVIO.Robotics.Paint.Controller.IRC5.Controller Controller

@@ -60,8 +60,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
                 // Icon order must match the image indexes used below: 0 memory stick or PC card, 1
                 // network, 2 hard drive.
                 listView.ImageList.Images.Add(new Bitmap(TpuControlBase.ResourceFolder + "Memorystick32.gif"));
-                listView.ImageList.Images.Add(new Bitmap(TpuControlBase.ResourceFolder + "HardDrive32.gif"));
                 listView.ImageList.Images.Add(new Bitmap(TpuControlBase.ResourceFolder + "HardDriveNetwork32.gif"));
+                listView.ImageList.Images.Add(new Bitmap(TpuControlBase.ResourceFolder + "HardDrive32.gif"));
             }
             catch { }//no images, don't bother
 
