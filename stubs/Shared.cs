@@ -38,7 +38,7 @@ namespace DRAVEVIO.Robotics.Paint.Logging
 
     public static void Exception(System.Exception ex)
     {
-      Log2.LogWriter.Write("Exception: " + ex);
+      Log2.LogWriter.Write("Exception: " + ex.GetType().FullName + ": " + ex.Message);
     }
   }
 }
