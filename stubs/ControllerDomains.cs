@@ -126,28 +126,28 @@ namespace DRAVEVIO.Robotics.Paint.Controller.IRC5.Rapid
 
     public uint Start()
     {
-      return Execute("Start");
+      return Execute("Start", true);
     }
 
     public uint Stop()
     {
-      return Execute("Stop");
+      return Execute("Stop", false);
     }
 
     public uint StepForward()
     {
-      return Execute("StepForward");
+      return Execute("StepForward", true);
     }
 
     public uint StepBackward()
     {
-      return Execute("StepBackward");
+      return Execute("StepBackward", true);
     }
 
-    /// <summary>Carries a command out; all but Stop need a program pointer in the default task.</summary>
-    private uint Execute(string command)
+    /// <summary>Carries a command out, if it needs one, only with a program pointer in the default task.</summary>
+    private uint Execute(string command, bool needsProgramPointer)
     {
-      if (command != "Stop" && (DefaultTask == null || string.IsNullOrEmpty(DefaultTask.ProgramPointer.Module)))
+      if (needsProgramPointer && (DefaultTask == null || string.IsNullOrEmpty(DefaultTask.ProgramPointer.Module)))
       {
         return NoProgramPointer;
       }
