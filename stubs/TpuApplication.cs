@@ -129,12 +129,18 @@ namespace DRAVEVIO.Robotics.Paint.TPU
           TpuShortcut item = shortcut;
           Button button = new Button();
           button.Text = item.Text;
-          button.BackColor = item.Selected ? Color.LightGreen : SystemColors.Control;
-          button.MouseDown += delegate { menu.CommandDown(item); };
+          button.BackColor = ShortcutColor(item);
+          button.MouseDown += delegate { menu.CommandDown(item); button.BackColor = ShortcutColor(item); };
           button.MouseUp += delegate { menu.CommandUp(item); UpdateShortcutMenu(); };
           m_ShortcutBar.Controls.Add(button);
         }
       });
+    }
+
+    /// <summary>Green while the item is selected; the held button is recoloured, not rebuilt, so its release still comes.</summary>
+    private static Color ShortcutColor(TpuShortcut item)
+    {
+      return item.Selected ? Color.LightGreen : SystemColors.Control;
     }
 
     public void SetMenuUas(IMenuUas menuUas)
@@ -158,10 +164,14 @@ namespace DRAVEVIO.Robotics.Paint.TPU
       m_KeyboardHookUps.Add(hookUp);
     }
 
+    /// <summary>The form's client area as it is on the screen (DrawToBitmap leaves out the child controls under Mono).</summary>
     public Bitmap GenerateScreenDump()
     {
-      Bitmap bitmap = new Bitmap(Width, Height);
-      DrawToBitmap(bitmap, new Rectangle(Point.Empty, Size));
+      Bitmap bitmap = new Bitmap(ClientSize.Width, ClientSize.Height);
+      using (Graphics graphics = Graphics.FromImage(bitmap))
+      {
+        graphics.CopyFromScreen(PointToScreen(Point.Empty), Point.Empty, ClientSize);
+      }
       return bitmap;
     }
 
