@@ -83,8 +83,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU
             if (traceMessage != null)
               traceMessage("GetController");
             Log.Msg(Log.Severity.Debug, "GetController");
-            // The instance is stored before it is connected; if the login below throws, later
-            // calls get it back without reconnecting.
+            // The instance is stored before it is connected; if anything below throws, the catch
+            // drops it again so that the next call connects anew.
             _controller = Controllers.GetController(_host);
 
             // Retries forever with a one-second pause after each failed attempt; the caller's
@@ -122,6 +122,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU
         catch (Exception ex)
         {
           Log.Exception(ex);
+          _controller = null;
           // Logged here and rethrown so callers still see the failure.
           throw;
         }

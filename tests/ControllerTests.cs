@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using DRAVEVIO.Robotics.Paint.TPU;
 using Xunit;
 
@@ -35,6 +36,32 @@ namespace Tests
       controller.RaiseCommunicationTimedOut();
       Assert.Equal("Communication timed out", pendant.Application.LastMessage);
       Assert.Equal(enumIndicatorType.Error, pendant.Application.LastIndicator);
+    }
+
+    [Fact]
+    public void ConnectsAnewAfterAFirstCallThatFailed()
+    {
+      // No controller.xml yet: Connect throws and is retried, until the host gives up on its start-up.
+      Pendant pendant = new Pendant(null);
+      int traced = 0;
+      Thread startUp = new Thread(delegate()
+      {
+        try
+        {
+          DRAVEVIO.Robotics.Paint.TPU.Controller.GetController(delegate(string text) { Interlocked.Increment(ref traced); });
+        }
+        catch (ThreadInterruptedException)
+        {
+        }
+      });
+      startUp.Start();
+      Pendant.Pump(delegate { return traced >= 3; });
+      startUp.Interrupt();
+      startUp.Join();
+
+      pendant.WriteFile("controller.xml", Pendant.Xml);
+      Assert.True(pendant.Controller.Connected);
+      Assert.Equal("operator", pendant.Controller.UAS.User.Name);
     }
   }
 }

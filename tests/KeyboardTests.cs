@@ -53,7 +53,7 @@ namespace Tests
     }
 
     [Fact]
-    public void FailingCodeIsShownWithItsText()
+    public void FailingCodeIsShownWithItsTextAndTheEditorGetsTheKey()
     {
       new KeyboardTests("<Controller><Task name='T_ROB1' motion='true' mainModule='Main'/></Controller>").StepShowsError();
     }
@@ -64,6 +64,12 @@ namespace Tests
       Assert.Null(m_Rapid.LastCommand);
       Assert.Equal("The task has no program pointer.", m_Pendant.Application.LastMessage);
       Assert.Equal(enumIndicatorType.Error, m_Pendant.Application.LastIndicator);
+
+      // The editor takes start and step keys itself while there is no program pointer.
+      m_Pendant.Screen.Name = "TpuWndEditor";
+      Key(enumKeys.KEY_ENTER);
+      Assert.Null(m_Rapid.LastCommand);
+      Assert.False(m_Rapid.IsMaster);
     }
 
     [Fact]

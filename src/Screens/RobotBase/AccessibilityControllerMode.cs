@@ -8,7 +8,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
   /// <summary>
   /// Allows access when the current mode shares at least one flag with the required modes.
   /// </summary>
-  public class AccessibilityControllerMode : ITpuAccessibility
+  public class AccessibilityControllerMode : ITpuAccessibility, IDisposable
   {
     private Controller m_Controller;
     private ControllerMode m_ModesRequired;
@@ -78,6 +78,17 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
           return string.Empty;
         }
         return ResourceManager.Instance.LoadResources(this).GetString("RestrictedByControllerMode");
+      }
+    }
+
+    /// <summary>
+    /// Stops listening to the controller's mode changes; safe to call twice.
+    /// </summary>
+    public void Dispose()
+    {
+      if (this.m_Controller != null)
+      {
+        this.m_Controller.ModeChanged -= new DRAVEVIO.Robotics.Paint.Handler<Controller, ControllerMode,AutoConditionRequest[]>(this.m_Controller_ModeChanged);
       }
     }
   }

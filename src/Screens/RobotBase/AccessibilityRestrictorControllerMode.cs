@@ -9,7 +9,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
   /// Reverse of AccessibilityControllerMode: any shared flag with the restricted modes locks the
   /// screen.
   /// </summary>
-  public class AccessibilityRestrictorControllerMode : ITpuAccessibility
+  public class AccessibilityRestrictorControllerMode : ITpuAccessibility, IDisposable
   {
     private Controller m_Controller;
     private ControllerMode m_ModesRestricted;
@@ -20,8 +20,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
       this.m_Controller = controller;
       if (this.m_Controller != null)
       {
-        // Subscribes for the object's lifetime; there is no unsubscribe, so the controller keeps
-        // this object alive.
+        // Subscribes until Dispose; until then the controller keeps this object alive.
         this.m_Controller.ModeChanged += new DRAVEVIO.Robotics.Paint.Handler<Controller, ControllerMode,AutoConditionRequest[]>(this.m_Controller_ModeChanged);
       }
     }
@@ -78,6 +77,17 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
           return string.Empty;
         }
         return ResourceManager.Instance.LoadResources(this).GetString("RestrictedByControllerMode");
+      }
+    }
+
+    /// <summary>
+    /// Stops listening to the controller's mode changes; safe to call twice.
+    /// </summary>
+    public void Dispose()
+    {
+      if (this.m_Controller != null)
+      {
+        this.m_Controller.ModeChanged -= new DRAVEVIO.Robotics.Paint.Handler<Controller, ControllerMode,AutoConditionRequest[]>(this.m_Controller_ModeChanged);
       }
     }
   }

@@ -7,7 +7,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
     /// <summary>
     /// Hides the screen unless the logged-in user holds the named application grant.
     /// </summary>
-    public class AccessibilityRestrictorUAS : ITpuAccessibility
+    public class AccessibilityRestrictorUAS : ITpuAccessibility, System.IDisposable
     {
         #region Variables
         private Controller _controller;
@@ -103,6 +103,14 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
                     return grant;
             }
 
+        }
+
+        /// <summary>
+        /// Stops listening to the controller's user changes; safe to call twice.
+        /// </summary>
+        public void Dispose()
+        {
+            _controller.UAS.UserChanged -= new DRAVEVIO.Robotics.Paint.Handler<DRAVEVIO.Robotics.Paint.Controller.IRC5.Controller, UAS.User>(UAS_UserChanged);
         }
         #endregion
 

@@ -27,6 +27,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
       IList<MechanicalUnit> units = TpuWindowBaseRobot.GetController().Motion.MechanicalUnits;
       if(units.Count == 0)
       {
+        _noMechanicalUnitDefined = true;
         return false;
       }
       _noMechanicalUnitDefined = false;

@@ -91,6 +91,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
           using(MemoryStream ms = new MemoryStream())
           {
             capturedImage.Save(ms, ImageFormat.Bmp);
+            capturedImage.Dispose();
             byte[] ba = ms.ToArray();
             stream.Write(ba, 0, ba.Length);
             stream.Flush();

@@ -106,8 +106,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
         #region Support Functions
 
         /// <summary>
-        /// Gives the loop a short moment to see m_doJob cleared and send Cancel before the thread
-        /// is aborted; an abort that lands first skips the Cancel.
+        /// Wakes the loop to see m_doJob cleared and waits for it to send Cancel; only a thread
+        /// that has not ended within one poll interval is aborted.
         /// </summary>
         private void _StopHoldToRun()
         {
@@ -118,7 +118,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
                     return;
                 }
                 m_doJob = false;
-                Thread.Sleep(10);
+                m_eventHoldToRun.Set();
+                m_threadHoldToRun.Join(_HoldToRunPollRunRate);
                 m_threadHoldToRun.Abort();
                 m_threadHoldToRun = null;
             }
@@ -132,6 +133,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
         {
             // Stops any earlier worker so that only one hold-to-run thread ever polls the keys.
             _StopHoldToRun();
+            m_eventHoldToRun.Reset();
             m_doJob = true;
             m_threadHoldToRun = new Thread(new ThreadStart(_HoldToRun));
             m_threadHoldToRun.Name = "HoldToRun";
@@ -151,8 +153,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
                 m_Controller.Rapid.HoldToRun = DRAVEVIO.Robotics.Paint.Controller.IRC5.Rapid.HoldToRunCommand.Prepare;
                 while (m_doJob)
                 {
-                    // The event is set on key release to wake the wait early; an early wake sends
-                    // no Ok.
+                    // The event is set when hold-to-run stops, to wake the wait early; an early
+                    // wake sends no Ok.
                     if (m_eventHoldToRun.WaitOne(_HoldToRunPollRunRate, false))
                     {
                     }
@@ -365,7 +367,13 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
                                     if (task.Name == rapid.DefaultTask.Name)
                                     {
                                         if (string.IsNullOrEmpty(task.ProgramPointer.Module))
+                                        {
+                                            if (releaseMaster)
+                                            {
+                                                rapid.ReleaseMaster();
+                                            }
                                             return false;
+                                        }
                                     }
                                 }
                             }

@@ -77,11 +77,23 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
                 //loop over all the .dll in TP folder
                 foreach (string aFile in fileList)
                 {
-                    Assembly assembly = Assembly.LoadFrom(aFile);
+                    Assembly assembly;
+                    Type[] types;
+                    try
+                    {
+                        //Load it from the TP folder the files were copied to
+                        assembly = Assembly.LoadFrom(directory + aFile);
+                        types = assembly.GetTypes();
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Exception(ex);
+                        continue;
+                    }
                     if (assembly != null)
                     {
                         //Loop over all the object in the Assembly
-                        foreach (Type type in assembly.GetTypes())
+                        foreach (Type type in types)
                         {
                             //Get all the custom attributes from the object
                             object[] tpuScreenAttributes = type.GetCustomAttributes(typeof(TpuScreen), true);

@@ -133,9 +133,17 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase.ProgrammableKeys
 
         Log.Msg(Log.Severity.Informational, this.GetType().ToString() + "::LoadConfiguration(...): Found Service='" + xmlElement.GetAttribute("Service") + "' Assembly='" + xmlElement.GetAttribute("Assembly") + "'");
         
-        Assembly assembly = System.Reflection.Assembly.LoadFrom(xmlElement.GetAttribute("Assembly"));
+        IService service = null;
+        try
+        {
+          Assembly assembly = System.Reflection.Assembly.LoadFrom(xmlElement.GetAttribute("Assembly"));
 
-        IService service = assembly.CreateInstance(xmlElement.GetAttribute("Service")) as IService;
+          service = assembly.CreateInstance(xmlElement.GetAttribute("Service")) as IService;
+        }
+        catch(Exception ex)
+        {
+          Log.Exception(ex);
+        }
         if(service != null)
         {
           Key key = new Key(xmlElement, service);
