@@ -388,7 +388,6 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
                                 try
                                 {
                                     if (rapid.DefaultTask != null && rapid.DefaultTask.ProgramPointer != null
-                                        && rapid.DefaultTask.ProgramPointer != null
                                         && !string.IsNullOrEmpty(rapid.DefaultTask.ProgramPointer.Module))
                                     {
                                         code = rapid.Start();
@@ -402,9 +401,9 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
                                             // ActiveScreen_OnPopupFinished.
                                             m_iTpuApplication.ActiveScreen.BeginInvoke(new GuiDelegate(delegate()
                                             {
-                                                ((TpuGuiBase)m_iTpuApplication.ActiveScreen).OnPopupFinished += new EventHandler<TpuPopupBaseEventArgs>(ActiveScreen_OnPopupFinished);
+                                                m_iTpuApplication.ActiveScreen.OnPopupFinished += new EventHandler<TpuPopupBaseEventArgs>(ActiveScreen_OnPopupFinished);
                                                 TpuPopupMessage popup = new TpuPopupMessage(GetString("MissingProgramPointer"), Buttons.OK | Buttons.Cancel | (Buttons)0x100, Buttons.OK, "MissingProgramPointer");
-                                                ((TpuGuiBase)m_iTpuApplication.ActiveScreen).TpuShowPopup(popup, TpuPopupLocation.Center);
+                                                m_iTpuApplication.ActiveScreen.TpuShowPopup(popup, TpuPopupLocation.Center);
                                             }));
                                         }
                                     }
@@ -469,7 +468,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
         /// </summary>
         void ActiveScreen_OnPopupFinished(object sender, TpuPopupBaseEventArgs e)
         {
-            ((TpuGuiBase)m_iTpuApplication.ActiveScreen).OnPopupFinished -= new EventHandler<TpuPopupBaseEventArgs>(ActiveScreen_OnPopupFinished);
+            m_iTpuApplication.ActiveScreen.OnPopupFinished -= new EventHandler<TpuPopupBaseEventArgs>(ActiveScreen_OnPopupFinished);
             if (m_Controller != null && m_Controller.Rapid != null && e.Popup != null)
             {
                 TpuPopupMessage popupMessage = e.Popup as TpuPopupMessage;
