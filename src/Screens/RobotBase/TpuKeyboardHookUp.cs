@@ -481,32 +481,30 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
                     // OK resets the program pointer before starting; Cancel starts from the
                     // current pointer.
                     case Buttons.OK:
-                        System.Threading.WaitCallback doCancel = delegate(object y)
+                        System.Threading.ThreadPool.QueueUserWorkItem(delegate(object state)
                         {
                             try
                             {
-                                Cancel(m_Controller.Rapid.DefaultTask, true);
+                                StartTask(m_Controller.Rapid.DefaultTask, true);
                             }
                             catch (Exception exc)
                             {
                                 Log.Exception(exc);
                             }
-                        };
-                        System.Threading.ThreadPool.QueueUserWorkItem(doCancel);
+                        });
                         break;
                     case Buttons.Cancel:
-                        System.Threading.WaitCallback doCancelButResumeWhereLeft = delegate(object x)
+                        System.Threading.ThreadPool.QueueUserWorkItem(delegate(object state)
                         {
                             try
                             {
-                                Cancel(m_Controller.Rapid.DefaultTask, false);
+                                StartTask(m_Controller.Rapid.DefaultTask, false);
                             }
                             catch (Exception exc)
                             {
                                 Log.Exception(exc);
                             }
-                        };
-                        System.Threading.ThreadPool.QueueUserWorkItem(doCancelButResumeWhereLeft);
+                        });
                         break;
                 }
             }
@@ -516,7 +514,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
         /// Starts the task, first resetting its program pointer if asked, and holds mastership only
         /// for the duration of the call unless it was already held.
         /// </summary>
-        private void Cancel(Task task, bool doResetProgramPointer)
+        private void StartTask(Task task, bool doResetProgramPointer)
         {
             if (task == null)
                 return;
