@@ -46,10 +46,10 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
       bool result = true;
 
       DRAVEVIO.Robotics.Paint.Controller.IRC5.Controller controller = TpuWindowBaseRobot.GetController();
-      bool isMaster = !controller.Rapid.IsMaster;
+      bool releaseMaster = !controller.Rapid.IsMaster;
       try
       {
-        if(isMaster)
+        if(releaseMaster)
         {
           controller.Rapid.RequestMaster();
         }
@@ -82,7 +82,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
       }
       finally
       {
-        if(isMaster)
+        if(releaseMaster)
         {
           controller.Rapid.ReleaseMaster();
         }
