@@ -34,9 +34,9 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
           // Subscriber exceptions are logged so they do not go back into the controller.
           this.m_AccessibilityChanged(this);
         }
-        catch (Exception exception1)
+        catch (Exception ex)
         {
-          Log.Exception(exception1);
+          Log.Exception(ex);
         }
       }
     }

@@ -33,9 +33,9 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
         {
           this.m_AccessibilityChanged(this);
         }
-        catch (Exception exception1)
+        catch (Exception ex)
         {
-          Log.Exception(exception1);
+          Log.Exception(ex);
         }
       }
     }
