@@ -21,18 +21,16 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
 
     public TpuFpCommand()
     {
-      FpCommand command = FpCommand.Instance;
-
-      command.OnFpCommand += new Handler<string>(fpCommand_OnFpCommand);
+      FpCommand.Instance.OnFpCommand += new Handler<string>(fpCommand_OnFpCommand);
     }
 
     /// <summary>
     /// Handles a command received from the system event service.
     /// </summary>
-    /// <param name="sender">The string recieved from system event service</param>
-    private void fpCommand_OnFpCommand(string sender)
+    /// <param name="command">The string recieved from system event service</param>
+    private void fpCommand_OnFpCommand(string command)
     {
-      string[] args = sender.Split(' ');
+      string[] args = command.Split(' ');
 
       if(args == null)
       {
@@ -46,14 +44,14 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
           case "FPCmd--ps":
             if(args.Length == 5)
             {
-              if(!ps(args[2], args[4]))
+              if(!PrintScreen(args[2], args[4]))
               {                
                 Log.Msg(Log.Severity.Error, string.Format("'{0}' failed!", args[0]));                
               }
             }
             break;          
           default:
-            Log.Msg(Log.Severity.Error, string.Format("Unnknown command: '{0}'.", sender));
+            Log.Msg(Log.Severity.Error, string.Format("Unnknown command: '{0}'.", command));
             break;
         }
       }      
@@ -62,10 +60,10 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
     /// <summary>
     /// Capture the TPU client gui and copy it to a file #1 and write information to file #2.
     /// </summary>
-    /// <param name="arg0">File 1, to capture the gui</param>
-    /// <param name="arg1">File 2</param>
+    /// <param name="imagePath">File 1, to capture the gui</param>
+    /// <param name="responsePath">File 2</param>
     /// <returns></returns>
-    private bool ps(string arg0, string arg1)
+    private bool PrintScreen(string imagePath, string responsePath)
     {
       Bitmap capturedImage = null;
 
@@ -78,7 +76,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
         imageReady.Set();
       }));
 
-      File file = TpuWindowBaseRobot.GetController().FileServices.CreateFile(arg0);
+      File file = TpuWindowBaseRobot.GetController().FileServices.CreateFile(imagePath);
       if(imageReady.WaitOne(5000, false))
       {
         using(Stream stream = file.GetWriteStream())
@@ -99,7 +97,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
           }
         }
 
-        File responseFile = TpuWindowBaseRobot.GetController().FileServices.CreateFile(arg1);
+        File responseFile = TpuWindowBaseRobot.GetController().FileServices.CreateFile(responsePath);
         using(Stream stream = responseFile.GetWriteStream())
         {
           if(stream == null)
