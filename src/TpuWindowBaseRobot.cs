@@ -55,13 +55,11 @@ namespace DRAVEVIO.Robotics.Paint.TPU
         {
             // Forwards to the shared controller, so the trace delegate only sees messages if this
             // call is the one that creates and connects it.
-            DRAVEVIO.Robotics.Paint.Controller.IRC5.Controller rtn = DRAVEVIO.Robotics.Paint.TPU.Controller.GetController(
+            return DRAVEVIO.Robotics.Paint.TPU.Controller.GetController(
                 (text) =>
                   {
                       trace(text);
                   });
-
-            return rtn;
         }
 
         /// <summary>
